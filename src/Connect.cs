@@ -72,7 +72,7 @@ namespace BlogMyCode {
                 try {
                     setupcommand = AddCommand("BlogMyCode.Connect.BlogMyCode", "BlogMyCode", "Blog My Code...", "Settings for Blog My Code Add-In", 24);
                     if (setupcommand != null && toolsPopup != null) {
-                        controls.Add(setupcommand.AddControl(toolsPopup.CommandBar, 1));
+                        controls.Add((CommandBarControl) setupcommand.AddControl(toolsPopup.CommandBar, 1));
                     }
                 } catch (ArgumentException) {
                 }
@@ -86,7 +86,7 @@ namespace BlogMyCode {
                     foreach (string cmb in contextMenuNames) {
                         // Every control created is kept in the list so DeleteControls can remove
                         // it on the next setup pass.
-                        controls.Add(workcommand.AddControl(cmdBars[cmb], pos));
+                        controls.Add((CommandBarControl) workcommand.AddControl(cmdBars[cmb], pos));
                     }
                 } catch (ArgumentException) {
                 }
@@ -269,6 +269,14 @@ namespace BlogMyCode {
 
                 // Set the line number accordingly
                 Settings.Default.NumberLinesFrom = numberStart;
+                // The editor's tab size and font, unless the user overrides them
+                if (!Settings.Default.OverrideTabSize) {
+                    Settings.Default.TabSize = tabSize;
+                }
+                if (!Settings.Default.OverrideFontList) {
+                    Settings.Default.FontList = fontFamily;
+                    Settings.Default.FontSize = fontSize;
+                }
 
                 // Setup clipboard copier
                 Copir copier = new Copir(colorPlainText, colorLineNumbers);
@@ -293,10 +301,10 @@ namespace BlogMyCode {
                 }
 
                 // Restore old Rtf
-                if (!Settings.Default.SaveClipboard) // Except when saving clipboard
+                if (!Settings.Default.SaveClipboard && oldRtf.Length > 0) // Except when saving clipboard
                 {
-                    // This writes back only the saved RTF, which may be an empty string when none
-                    // existed before.
+                    // This writes back only the saved RTF, and only when there was some: SetText
+                    // refuses an empty string.
                     Clipboard.SetText(oldRtf, TextDataFormat.Rtf);
                 }
 

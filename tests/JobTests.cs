@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using EnvDTE;
+using VisualStudio;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BlogMyCode {
+    // Each job of the add-in, run through Connect as the stand-in Visual Studio joins it.
+    public class JobTests {
+        public const string Rtf = @"{\rtf1\ansi{\fonttbl{\f0 Consolas;}}{\colortbl;\red0\green0\blue255;\red0\green0\blue0;}\cf1 int\cf2  x = 1;\par return x;\par}";
+        public const string Settings = "BlogMyCode.Connect.BlogMyCode", BlogThis = "BlogMyCode.Connect.BlogMyCodeContext";
+        private const vsCommandStatus enabled = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
+
+        public readonly Studio Studio = new Studio { ActiveDocument = new VisualStudio.Document { Rtf = Rtf, Line = 7 } };
+        public readonly IDTCommandTarget Connect;
+
+        public JobTests() {
+            BlogMyCode.Settings.Default.Reset();
+            Connect = Studio.Load(AppDomain.CurrentDomain.BaseDirectory);
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        }
+
+        // Drives the dialog that the next call shows, from inside its modal loop.
+        public static Timer OnDialog<T>(Action<T> drive) where T : Form {
+            Timer timer = new Timer { Interval = 50, Enabled = true };
+            timer.Tick += (sender, e) => {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(open => open.Visible);
+                if (form != null) {
+                    timer.Stop();
+                    drive(form);
+                }
+            };
+            return timer;
+        }
+
+        public static T Find<T>(Form form, string name) where T : Control {
+            return (T) form.Controls.Find(name, true).Single();
+        }
+
+        public static string[] Posts() {
+            return Directory.Exists("posts") ? Directory.GetFiles("posts").Select(File.ReadAllText).ToArray() : new string[0];
+        }
+
+        [Fact]
+        public void SetupPutsTheCommandsOnTheLocalizedMenusAndASecondPassReplacesThem() {
+            Studio german = new Studio(1031, "Extras", "Bearbeiten");
+            german.Setup(german.Load(AppDomain.CurrentDomain.BaseDirectory));
+            Assert.Equal(new[] { Settings, BlogThis }, german.Commands.List.Select(command => command.Name));
+            Assert.Equal(new[] { "Blog My Code..." }, german.CommandBars.get_Item("Tools").List.Select(control => control.Caption));
+            Assert.Equal(new[] { "Cu&t", "&Copy", "Blog This", "&Paste" }, german.CommandBars.get_Item("Code Window").List.Select(control => control.Caption));
+        }
+
+        [Fact]
+        public void BlogThisIsHiddenWithoutDocumentDisabledWithoutSelectionAndEnabledWithOne() {
+            Func<string, vsCommandStatus> status = command => {
+                vsCommandStatus result = 0;
+                object text = null;
+                Connect.QueryStatus(command, vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref result, ref text);
+                return result;
+            };
+            Assert.Equal(enabled, status(BlogThis));
+            Studio.ActiveDocument.Rtf = "";
+            Assert.Equal(vsCommandStatus.vsCommandStatusSupported, status(BlogThis));
+            Studio.ActiveDocument = null;
+            Assert.Equal(vsCommandStatus.vsCommandStatusUnsupported, status(BlogThis));
+            Assert.Equal(enabled, status(Settings));
+        }
+
+        [Fact]
+        public void SettingsDialogSavesOnOkAndKeepsTheOldValuesOnCancel() {
+            using (OnDialog<frmSettings>(form => {
+                Find<TextBox>(form, "BlockStyle").Text = "color: red;\r\n\r\nfont-weight: bold";
+                Find<TextBox>(form, "FontList").Text = "Consolas,, Courier ";
+                Find<CheckBox>(form, "NumberLines").Checked = true;
+                form.AcceptButton.PerformClick();
+            })) {
+                Studio.Click(Connect, Settings);
+            }
+            BlogMyCode.Settings.Default.Reload();
+            Assert.Equal("color: red; font-weight: bold;", BlogMyCode.Settings.Default.BlockStyle);
+            Assert.Equal("Consolas, Courier", BlogMyCode.Settings.Default.FontList);
+            Assert.True(BlogMyCode.Settings.Default.NumberLines);
+
+            using (OnDialog<frmSettings>(form => {
+                Find<TextBox>(form, "FontList").Text = "Arial";
+                form.CancelButton.PerformClick();
+            })) {
+                Studio.Click(Connect, Settings);
+            }
+            Assert.Equal("Consolas, Courier", BlogMyCode.Settings.Default.FontList);
+        }
+
+        [Fact]
+        public void BlogThisPostsTheTitleDescriptionAndColouredCodeThroughTheDescriptionForm() {
+            using (OnDialog<frmBlogIt>(form => form.CancelButton.PerformClick())) {
+                Studio.Click(Connect, BlogThis);
+            }
+            Assert.Empty(Posts());
+
+            using (OnDialog<frmBlogIt>(form => {
+                Find<TextBox>(form, "Title").Text = "Sums";
+                Find<TextBox>(form, "Description").Text = "Adds <one>";
+                form.AcceptButton.PerformClick();
+            })) {
+                Studio.Click(Connect, BlogThis);
+            }
+            string post = Posts().Single();
+            Assert.Contains("[BlogMyCode] Sums", post);
+            Assert.Contains("<p>Adds &lt;one&gt;</p>", post);
+            Assert.Contains("<div><span style=\"color: #0000ff;\">int</span> x = 1;</div>", post);
+        }
+
+        [Fact]
+        public void BlogThisPostsStraightAwayWithoutTheDescriptionForm() {
+            BlogMyCode.Settings.Default.ShowDescForm = false;
+            // With no RTF on the clipboard before, there is none to put back.
+            Clipboard.SetText("not RTF");
+            Studio.Click(Connect, BlogThis);
+            string post = Posts().Single();
+            Assert.Contains("[BlogMyCode] Code Snippet", post);
+            Assert.Contains("<div><span style=\"color: #0000ff;\">int</span> x = 1;</div>", post);
+        }
+    }
+}
