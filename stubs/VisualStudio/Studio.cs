@@ -149,7 +149,7 @@ namespace VisualStudio {
 
         public Document ActiveDocument { get; set; }
 
-        public Items<Property> Fonts { get; } = new Items<Property>();
+        private readonly Items<Property> fonts = new Items<Property>();
 
         // The add-in's instance: its ProgID, the class that its registration file names.
         private Model addIn;
@@ -162,10 +162,10 @@ namespace VisualStudio {
             Items<Colorable> colors = new Items<Colorable>();
             colors.List.Add(new Colorable { Name = "Plain Text", Foreground = 0x000000, Background = 0xffffff });
             colors.List.Add(new Colorable { Name = "Line Numbers", Foreground = 0xaf912b, Background = 0xffffff });
-            Fonts.List.AddRange(new[] { new Property { Name = "FontFamily", Value = "Consolas" }, new Property { Name = "FontSize", Value = (short) 10 }, new Property { Name = "FontsAndColorsItems", Object = colors } });
+            fonts.List.AddRange(new[] { new Property { Name = "FontFamily", Value = "Consolas" }, new Property { Name = "FontSize", Value = (short) 10 }, new Property { Name = "FontsAndColorsItems", Object = colors } });
         }
 
-        public Items<Property> get_Properties(string category, string page) => Fonts;
+        public Items<Property> get_Properties(string category, string page) => fonts;
 
         // Reads the registration file in the folder as Visual Studio does, creates the class that
         // it names and runs its UISetup pass.
