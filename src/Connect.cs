@@ -195,8 +195,11 @@ namespace BlogMyCode {
                     return;
                 } else if (commandName == "BlogMyCode.Connect.BlogMyCodeContext") {
                     // An empty string comes back when there is nothing to blog or conversion
-                    // fails, and it is still passed on.
+                    // fails, and then nothing is posted.
                     string snip = this.GetSnip();
+                    if (snip.Length == 0) {
+                        return;
+                    }
                     // With the description form turned on, the snippet goes through the dialog
                     // instead of being posted straight away with a fixed title.
                     if (Settings.Default.ShowDescForm) {
@@ -309,7 +312,9 @@ namespace BlogMyCode {
                 }
 
                 return html;
-            } catch {
+            } catch (Exception e) {
+                // Tell the user why nothing is posted.
+                MessageBox.Show(e.Message, "Blog My Code", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return "";
             }
         }

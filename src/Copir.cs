@@ -115,7 +115,9 @@ namespace BlogMyCode {
                     // A space that follows no other character of the line would be dropped.
                     html.Append(Tools.GetWhitespace(i > 0 && text[i - 1] != ' ', wrapWords, j - i, tabSize));
                 } else {
-                    html.Append(Tools.HtmlEncode(text[j++]));
+                    for (; j < end && text[j] != ' '; j++) {
+                    }
+                    html.Append(Tools.HtmlEncode(text.ToString(i, j - i)));
                 }
             }
         }

@@ -66,8 +66,13 @@ namespace BlogMyCode {
 
         public static string HtmlEncode(string value) {
             StringBuilder builder = new StringBuilder();
-            foreach (char c in value) {
-                builder.Append(Tools.HtmlEncode(c));
+            for (int i = 0; i < value.Length; i++) {
+                // A character outside the basic plane is one entity, not one for each surrogate.
+                if (Char.IsSurrogatePair(value, i)) {
+                    builder.Append("&#" + Char.ConvertToUtf32(value, i++).ToString(NumberFormatInfo.InvariantInfo) + ";");
+                } else {
+                    builder.Append(Tools.HtmlEncode(value[i]));
+                }
             }
             return builder.ToString();
         }
