@@ -282,7 +282,7 @@ namespace BlogMyCode {
                 }
 
                 // Setup clipboard copier
-                Copir copier = new Copir(colorPlainText, colorLineNumbers);
+                Copier copier = new Copier(colorPlainText, colorLineNumbers);
 
                 // Get old Rtf
                 string oldRtf = "";

@@ -9,7 +9,7 @@ namespace BlogMyCode {
     /// The clipboard copier behind Blog This: turns the RTF that the editor's Copy writes into HTML
     /// in the editor's colours, laid out as Settings.Default asks, and puts it on the clipboard.
     /// </summary>
-    internal class Copir {
+    internal class Copier {
         // Groups that hold no text of the document.
         private const string skippedDestinations = " fonttbl filetbl stylesheet info pict header footer ";
 
@@ -32,7 +32,7 @@ namespace BlogMyCode {
             }
         }
 
-        public Copir(ColorItemStyle plainText, ColorItemStyle lineNumbers) {
+        public Copier(ColorItemStyle plainText, ColorItemStyle lineNumbers) {
             this.plainText = plainText;
             this.lineNumbers = lineNumbers;
         }
