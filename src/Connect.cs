@@ -34,8 +34,6 @@ namespace BlogMyCode {
             // Menus and commands are only created during the one-time UI setup pass, not on every
             // load.
             if (connectMode == ext_ConnectMode.ext_cm_UISetup) {
-                Commands2 _commands = (Commands2) _applicationObject.Commands;
-
                 string toolsMenuName, editMenuName;
 
                 try {
@@ -52,7 +50,7 @@ namespace BlogMyCode {
                     editMenuName = resourceManager.GetString(resourceName);
 
                     var resourceManager_ResourceUI = new System.Resources.ResourceManager("BlogMyCode.ResourceUI", System.Reflection.Assembly.GetExecutingAssembly());
-                    var objResources_ResourceUI = resourceManager_ResourceUI.GetObject("1");
+                    resourceManager_ResourceUI.GetObject("1");
                 } catch {
                     // We tried to find a localized version of the word Tools.
                     // If one is not found, default to English.
@@ -165,7 +163,7 @@ namespace BlogMyCode {
         public void QueryStatus(string commandName, vsCommandStatusTextWanted neededText, ref vsCommandStatus status, ref object commandText) {
             if (neededText == vsCommandStatusTextWanted.vsCommandStatusTextWantedNone) {
                 if (commandName == "BlogMyCode.Connect.BlogMyCode") {
-                    status = (vsCommandStatus) vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
+                    status = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
                     return;
                 } else if (commandName == "BlogMyCode.Connect.BlogMyCodeContext") {
                     // With no open document the context command is hidden; with no selection it is
@@ -175,7 +173,7 @@ namespace BlogMyCode {
                     } else if (_applicationObject.ActiveDocument.Selection == null || ((TextSelection) _applicationObject.ActiveDocument.Selection).IsEmpty) {
                         status = vsCommandStatus.vsCommandStatusSupported;
                     } else {
-                        status = (vsCommandStatus) vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
+                        status = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
                     }
 
                     return;
@@ -204,10 +202,8 @@ namespace BlogMyCode {
                     // instead of being posted straight away with a fixed title.
                     if (Settings.Default.ShowDescForm) {
                         using (frmBlogIt blogit = new frmBlogIt()) {
-                            {
-                                blogit.SnipContent = snip;
-                                blogit.ShowDialog();
-                            }
+                            blogit.SnipContent = snip;
+                            blogit.ShowDialog();
                         }
                         handled = true;
                     } else {
