@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BlogMyCode {
-    // Each job of the add-in, run through Connect as the stand-in Visual Studio joins it.
-    public class JobTests {
+    // Each command of the add-in, run through Connect as the stand-in Visual Studio joins it.
+    public class ConnectTests {
         public const string Rtf = @"{\rtf1\ansi{\fonttbl{\f0 Consolas;}}{\colortbl;\red0\green0\blue255;\red0\green0\blue0;}\cf1 int\cf2  x = 1;\par\tab return x;\par}";
         public const string SettingsCommand = "BlogMyCode.Connect.BlogMyCode", BlogThis = "BlogMyCode.Connect.BlogMyCodeContext";
         private const vsCommandStatus enabled = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
@@ -18,7 +18,7 @@ namespace BlogMyCode {
         public readonly Studio Studio = new Studio { ActiveDocument = new VisualStudio.Document { Rtf = Rtf, Line = 7 } };
         public readonly IDTCommandTarget Connect;
 
-        public JobTests() {
+        public ConnectTests() {
             Settings.Default.Reset();
             Connect = Studio.Load(AppDomain.CurrentDomain.BaseDirectory);
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
